@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public class CompilerException : GameException
+{
+    public CompilerException(string msg, GAME_EXCEPTION_TYPE e) : base(msg, e)
+    {
+
+    }
+}

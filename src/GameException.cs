@@ -1,0 +1,59 @@
+using System;
+
+[Serializable]
+public class GameException : Exception
+{
+    public enum GAME_EXCEPTION_TYPE
+    {
+        NOT_SET,
+        MACHINE_NUM_EXEC_BROKEN,
+        MACHINE_HACKED_SIGNAL,
+        MACHINE_EVAL_TRUTH,
+        MACHINE_FLOW_AS_NONFLOW,
+        MACHINE_NOT_VAR_EXPR,
+        MACHINE_NOT_BUFFER,
+        MACHINE_NOT_BUFFERPTR,
+        MACHINE_TYPE_MISMATCH,
+        MACHINE_OPERATOR_INVALID,
+        MACHINE_EVAL_FAILED,
+        MACHINE_INVALID_MACHINE_NAME,
+        MACHINE_FLOW_ERROR,
+        MACHINE_VAR_NOT_FOUND,
+        MACHINE_FLOW_CRITICAL_ERROR,
+        MAHCINE_NETWORK_ERROR,
+        MACHINE_OTHER_MACHINE_NOT_FOUND,
+        MACHINE_FUNCTION_NOT_FOUND,
+        MACHINE_MALFORMED_CALL,
+        MACHINE_FUNCTION_CALL,
+        MACHINE_INDEX_FAILURE,
+        LEVEL_NOT_FOUND,
+        LEVEL_GEN_FAILURE,
+        COMPILER_NUM_PARAMS,
+        COMPILER_COMPLETE_EXPRESSION,
+        COMPILER_FUNC_REDECLARE,
+        COMPILER_NONCLEAR_STACK,
+        COMPILER_EMPTY_PARAN,
+        COMPILER_MISSING_AIRTH_PARAM,
+        COMPILER_PARSE_VALUE_ERROR,
+        COMPILER_GENERAL_PARSE_ERROR,
+        COMPILER_FLOW_ERROR,
+        COMPILER_INTERNAL_ERROR,
+        COMPILER_FLOW_AS_NONFLOW,
+        COMPILER_NOT_VAR_EXPR,
+        COMPILER_INVALID_DOT, 
+        COMPILER_DISALLOWED_VAR_NAME, 
+        COMPILER_MISSING_PARAN,
+    }
+    public string m_msg;
+    public GAME_EXCEPTION_TYPE m_type;
+    public GameException(string msg, GAME_EXCEPTION_TYPE type) : base(msg)
+    {
+        m_msg = msg;
+        m_type = type;
+    }
+
+    public override string ToString()
+    {
+        return m_msg;
+    }
+}

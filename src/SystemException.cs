@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class SystemException : GameException
+{
+
+    public SystemException(string msg, GAME_EXCEPTION_TYPE e) : base(msg, e)
+    {
+
+    }
+}
