@@ -274,7 +274,10 @@ public class Compiler {
     public static CompilerException addLineInformation(CompilerException e) {
         int lineNri = m_lineNum;
         m_lineNum = -1;
-        e.m_msg = string.Concat(new object[] { "Line: ", lineNri, "\nSource: ", m_sourceLine, "\n", e.m_msg });
+        // A nested call has already added the line, and the calls around it leave it as it is.
+        if (lineNri != -1) {
+            e.m_msg = string.Concat(new object[] { "Line: ", lineNri, "\nSource: ", m_sourceLine, "\n", e.m_msg });
+        }
         throw e;
     }
 
@@ -432,7 +435,8 @@ public class Compiler {
                 // Only the outermost call records the line. Nested compile calls for
                 // sub-expressions find m_lineNum already set and leave it alone, so an error deep
                 // inside an expression still reports the player's line.
-                if (m_lineNum == -1) {
+                bool recordsLine = m_lineNum == -1;
+                if (recordsLine) {
                     m_lineNum = i;
                     m_sourceLine = split[i];
                 }
@@ -453,8 +457,10 @@ public class Compiler {
                     ++entryPoint;
                 }
                 // Reset after each line so the next line's number and text are recorded by this
-                // loop.
-                m_lineNum = -1;
+                // loop. A nested call leaves the player's line in place.
+                if (recordsLine) {
+                    m_lineNum = -1;
+                }
             }
 
             // Every if, while, for and func must be closed by the end of the source. A leftover
