@@ -45,7 +45,10 @@ public class Level
     public void setup()
     {
         m_originalInput.Clear();
-        m_expectedOutput.Clear();
+        if (m_expectedOutput != null)
+        {
+            m_expectedOutput.Clear();
+        }
         m_levelGenerator(this);
     }
 

@@ -32,6 +32,8 @@ public class ErrorTests
     [InlineData("b = buffer(4)\nb.offset(2).insert(\"abc\")", GameException.GAME_EXCEPTION_TYPE.MACHINE_INDEX_FAILURE, 1)]
     [InlineData("x = 1\nx.add(2)", GameException.GAME_EXCEPTION_TYPE.MACHINE_TYPE_MISMATCH, 1)]
     [InlineData("print(input())", GameException.GAME_EXCEPTION_TYPE.MACHINE_INDEX_FAILURE, 0)]
+    [InlineData("print(secret(0))", GameException.GAME_EXCEPTION_TYPE.MACHINE_INDEX_FAILURE, 0)]
+    [InlineData("send(\"hi\")\nsend(\"hi\", \"nobody\")", GameException.GAME_EXCEPTION_TYPE.MACHINE_OTHER_MACHINE_NOT_FOUND, 1)]
     public void runtimeErrorsStopOnTheirLine(string source, GameException.GAME_EXCEPTION_TYPE type, int line)
     {
         MachineException e = Assert.Throws<MachineException>(() => Sandbox.run(source));
