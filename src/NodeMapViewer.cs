@@ -8,7 +8,7 @@ public static class NodeMapViewer
 {
     public static void showMap(NodeMap map, TextMeshPro mesh, int x, int y)
     {
-        string text = map.getName() + " (TAB next map, arrows move, enter opens)\n\n";
+        string text = map.getName() + " (TAB next map, left/right column, up/down row,\n enter opens)\n\n";
         for (int col = 0; col < map.m_nodes.Count; ++col)
         {
             for (int row = 0; row < map.m_nodes[col].Count; ++row)

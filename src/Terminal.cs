@@ -648,6 +648,13 @@ public class Terminal : MonoBehaviour
         bool movement = false;
 
         List<string> scripts = Storage.getScriptsInFolder(m_level.m_level);
+        // With no saved script there is nothing to pick, and no key would leave this state.
+        if( scripts.Count == 0 )
+        {
+            this.addToOut("No saved scripts");
+            this.setState(TERMINAL_STATE.CODE);
+            return;
+        }
 
         if( Input.GetKeyDown(KeyCode.Return) )
         {

@@ -82,7 +82,12 @@ public static class Player
             { ConsoleKey.UpArrow, KeyCode.UpArrow }, { ConsoleKey.DownArrow, KeyCode.DownArrow },
         };
         KeyCode code;
-        if (named.TryGetValue(key.Key, out code) || (key.Key.ToString().Length == 1 && Enum.TryParse(key.Key.ToString(), out code)))
+        // A terminal sends Ctrl+Space as the NUL character, which the console reads as Ctrl+2.
+        if (key.KeyChar == '\0' && key.Key == ConsoleKey.D2)
+        {
+            keys.Add(KeyCode.Space);
+        }
+        else if (named.TryGetValue(key.Key, out code) || (key.Key.ToString().Length == 1 && Enum.TryParse(key.Key.ToString(), out code)))
         {
             keys.Add(code);
         }
