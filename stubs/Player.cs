@@ -15,6 +15,12 @@ using UnityEngine;
 public static class Player
 {
     private static readonly Regex s_tagRegex = new Regex("</?(mspace|color|mark)(=[^>]*)?>");
+    private static readonly Dictionary<ConsoleKey, KeyCode> s_namedKeys = new Dictionary<ConsoleKey, KeyCode> {
+        { ConsoleKey.Enter, KeyCode.Return }, { ConsoleKey.Spacebar, KeyCode.Space }, { ConsoleKey.Tab, KeyCode.Tab },
+        { ConsoleKey.Backspace, KeyCode.Backspace }, { ConsoleKey.Home, KeyCode.Home }, { ConsoleKey.End, KeyCode.End },
+        { ConsoleKey.LeftArrow, KeyCode.LeftArrow }, { ConsoleKey.RightArrow, KeyCode.RightArrow },
+        { ConsoleKey.UpArrow, KeyCode.UpArrow }, { ConsoleKey.DownArrow, KeyCode.DownArrow },
+    };
     private static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
     /// <summary>
     /// The last exception thrown by an Update, as the engine's log would hold it.
@@ -75,19 +81,13 @@ public static class Player
         {
             keys.Add(KeyCode.LeftControl);
         }
-        Dictionary<ConsoleKey, KeyCode> named = new Dictionary<ConsoleKey, KeyCode> {
-            { ConsoleKey.Enter, KeyCode.Return }, { ConsoleKey.Spacebar, KeyCode.Space }, { ConsoleKey.Tab, KeyCode.Tab },
-            { ConsoleKey.Backspace, KeyCode.Backspace }, { ConsoleKey.Home, KeyCode.Home }, { ConsoleKey.End, KeyCode.End },
-            { ConsoleKey.LeftArrow, KeyCode.LeftArrow }, { ConsoleKey.RightArrow, KeyCode.RightArrow },
-            { ConsoleKey.UpArrow, KeyCode.UpArrow }, { ConsoleKey.DownArrow, KeyCode.DownArrow },
-        };
         KeyCode code;
         // A terminal sends Ctrl+Space as the NUL character, which the console reads as Ctrl+2.
         if (key.KeyChar == '\0' && key.Key == ConsoleKey.D2)
         {
             keys.Add(KeyCode.Space);
         }
-        else if (named.TryGetValue(key.Key, out code) || (key.Key.ToString().Length == 1 && Enum.TryParse(key.Key.ToString(), out code)))
+        else if (s_namedKeys.TryGetValue(key.Key, out code) || (key.Key.ToString().Length == 1 && Enum.TryParse(key.Key.ToString(), out code)))
         {
             keys.Add(code);
         }
@@ -140,7 +140,7 @@ public static class Player
                     break;
                 }
                 keys = Player.keysOf(key);
-                bool modifier = (key.Modifiers & (ConsoleModifiers.Control | ConsoleModifiers.Alt)) != 0;
+                bool modifier = Array.IndexOf(keys, KeyCode.LeftControl) >= 0;
                 text = !modifier && key.KeyChar >= ' ' && key.KeyChar != '\x7f' ? key.KeyChar.ToString() : string.Empty;
             }
             else if (!pressed)
