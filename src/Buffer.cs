@@ -107,9 +107,14 @@ public class Buffer : CompilerUtils.Lengthable
 
         public string getStringUntilToken(string tok)
         {
+            if(m_offset >= m_buffer.m_buffer.Length)
+            {
+                return String.Empty;
+            }
+
             string[] vals = new string(m_buffer.m_buffer, m_offset, m_buffer.m_buffer.Length - m_offset).Split(new string[] { tok }, StringSplitOptions.None);
             string str = vals[0];
-            m_offset += str.Length+1;
+            m_offset += str.Length+tok.Length;
 
             if(m_offset > m_buffer.m_buffer.Length)
             {

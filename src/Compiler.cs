@@ -23,13 +23,13 @@ public class Compiler {
     /// reason.
     /// </summary>
     private static readonly string m_middleOp = @"(&&)|(\+)|(-)|(\*)|(/)|(\|\|)|(\^\^)|(&)|(\|)|(\^)|(%)";
-    private static readonly string m_disallowedVarNames = m_functionNames + m_dotMethodNames + m_noParamNames;
+    private static readonly string m_disallowedVarNames = m_functionNames + "|" + m_dotMethodNames + "|" + m_noParamNames;
 
     private static readonly Regex m_functionRegex = new Regex(@"^(" + m_functionNames + @") *\(");
     private static readonly Regex m_dotMethodRegex = new Regex(@"^\.(" + m_dotMethodNames + @") *\(");
 
     private static readonly Regex m_encloseRegex = new Regex(@"^((\()|(\[))");
-    private static readonly Regex m_noParamRegex = new Regex(@"^(" + m_noParamNames + @")");
+    private static readonly Regex m_noParamRegex = new Regex(@"^(" + m_noParamNames + @")\b");
     /// <summary>
     /// Anchored at both ends, so only exact built-in names are rejected. "printer" is a valid
     /// variable.
@@ -45,7 +45,7 @@ public class Compiler {
     private static readonly Regex m_varRegex = new Regex(@"^" + m_nameRegex);
     private static readonly Regex m_assignRegex = new Regex(@"^\=");
 
-    private static readonly Regex m_functionDeclareRegex = new Regex(@"^func *(" + m_nameRegex + @") *\(");
+    private static readonly Regex m_functionDeclareRegex = new Regex(@"^func +(" + m_nameRegex + @") *\(");
     private static readonly Regex m_userFunctionCallRegex = new Regex(@"^(" + m_nameRegex + @") *\(");
 
     /// <summary>
@@ -557,6 +557,9 @@ public class Compiler {
                     source = Compiler.compileParenParam(source, out ret, null, "Paranthesis", noParamClass.m_startChar, noParamClass.m_endChar);
                     currStatement = noParamClass.generate(ret);
                 } else {
+                    if (!m_enclosedCurrParams.ContainsKey(leftChar)) {
+                        Compiler.throwIfStatementIsSet(currStatement);
+                    }
                     var currParamClass = m_enclosedCurrParams[leftChar];
                     source = Compiler.compileParenParam(source, out ret, null, "Paranthesis", currParamClass.m_startChar, currParamClass.m_endChar);
                     currStatement = currParamClass.generate(ret, currStatement);

@@ -167,7 +167,7 @@ public abstract class Statement
     {
         if (obj.GetType() == typeof(bool))
         {
-            return (bool)obj == false ? 0 : int.MinValue;
+            return (bool)obj == false ? 0 : 1;
         }
         if (obj.GetType() == typeof(int))
         {

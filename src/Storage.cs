@@ -30,10 +30,11 @@ public static class Storage
             return;
         }
 
-        FileStream stream = File.Open(LEVELSAVEFILE, FileMode.Open);
-        GameState.Instance = (GameState)formatter.Deserialize(stream);
+        using (FileStream stream = File.Open(LEVELSAVEFILE, FileMode.Open))
+        {
+            GameState.Instance = (GameState)formatter.Deserialize(stream);
+        }
         if (!GameState.Instance.m_wonLevels.Contains(LEVEL_ENUM.TUTORIAL_SANDBOX)) GameState.Instance.m_wonLevels.Add(LEVEL_ENUM.TUTORIAL_SANDBOX);
-        stream.Close();
     }
 
     public static void resetGameState()
@@ -78,10 +79,10 @@ public static class Storage
     {
         string dir = getLevelDir(level);
 
-        FileStream stream = File.Open(dir + name, FileMode.Open);
-        List<string> data = (List<string>)formatter.Deserialize(stream);
-        stream.Close();
-        return data;
+        using (FileStream stream = File.Open(dir + name, FileMode.Open))
+        {
+            return (List<string>)formatter.Deserialize(stream);
+        }
     }
 
     public static List<string> getScriptsInFolder(LEVEL_ENUM level)

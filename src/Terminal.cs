@@ -14,8 +14,8 @@ public class Terminal : MonoBehaviour
 	/// An opening keyword raises the indent of the following lines; "else" and "elsif" also match
 	/// the un-indent pattern, so they sit one level out while their body stays indented.
 	/// </summary>
-	private static readonly Regex m_indentRegex = new Regex("^[\\s\\n]*((if)|(else)|(while)|(for)|(func)|(elsif))");
-	private static readonly Regex m_unIndentRegex = new Regex("^[\\s\\n]*((endif)|(else)|(endwhile)|(endfor)|(endfunc)|(elsif))");
+	private static readonly Regex m_indentRegex = new Regex("^[\\s\\n]*((if)|(else)|(while)|(for)|(func)|(elsif))\\b");
+	private static readonly Regex m_unIndentRegex = new Regex("^[\\s\\n]*((endif)|(else)|(endwhile)|(endfor)|(endfunc)|(elsif))\\b");
 	/// <summary>
 	/// Everything from "$" to end of line is a comment; the whole match is captured as $1 for the
 	/// recolor replacement.
@@ -895,7 +895,7 @@ public class Terminal : MonoBehaviour
             if( Input.GetKeyDown(KeyCode.LeftArrow) )
             {
                 // If we are at the start go to the end of the previous line.
-                if(m_cursorCol == 0)
+                if(m_cursorCol == 0 && m_cursorRow > 0)
                 {
                     this.cursorUp(true);
                 }
@@ -909,7 +909,7 @@ public class Terminal : MonoBehaviour
             if( Input.GetKeyDown(KeyCode.RightArrow) )
             {
                 // If we are at the end go to the start of the lines.
-                if(m_cursorCol == m_text[m_cursorRow].Length)
+                if(m_cursorCol == m_text[m_cursorRow].Length && m_cursorRow < m_text.Count-1)
                 {
                     this.cursorDown(true);
                 }

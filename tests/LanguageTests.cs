@@ -6,7 +6,7 @@ public class LanguageTests
     [Fact]
     public void recursiveFunctionReturnsItsValue()
     {
-        Assert.Equal(new List<string> { "120" }, Sandbox.printed("func fact(n)\nif(n < 2)\nreturn(1)\nendif\nreturn(n * fact(n - 1))\nendfunc\nprint(fact(5))"));
+        Assert.Equal(new List<string> { "120" }, Sandbox.printed("func function(n)\nif(n < 2)\nreturn(1)\nendif\nreturn(n * function(n - 1))\nendfunc\nprint(function(5))"));
     }
 
     [Fact]
@@ -20,14 +20,14 @@ public class LanguageTests
     [Fact]
     public void listsAddRemoveAndIndex()
     {
-        Assert.Equal(new List<string> { "3", "16" }, Sandbox.printed("l = [3, 1, 2]\nl.add(7)\nl.remove(0)\nl[0] = 9\nprint(l.length())\nprint(l[0] + l[2])"));
+        Assert.Equal(new List<string> { "3", "16", "2" }, Sandbox.printed("l = [3, 1, 2]\nl.add(7)\nl.remove(0)\nl[0] = 9\nprint(l.length())\nprint(l[0] + l[2])\nprint(l[true])"));
     }
 
     [Fact]
     public void forLoopsContinueBreakAndNest()
     {
-        string source = "s = 0\nfor(i = 0; i < 10; i++)\nif(i == 2)\ncontinue\nendif\nif(i == 5)\nbreak\nendif\n"
-            + "for(j = 0; j < 2; j++)\ns += i\nendfor\nendfor\nprint(s)";
+        string source = "breaks = 0\nfor(i = 0; i < 10; i++)\nif(i == 2)\ncontinue\nendif\nif(i == 5)\nbreak\nendif\n"
+            + "for(j = 0; j < 2; j++)\nbreaks += i\nendfor\nendfor\nprint(breaks)";
         Assert.Equal(new List<string> { "16" }, Sandbox.printed(source));
     }
 
@@ -63,8 +63,8 @@ public class LanguageTests
     [Fact]
     public void buffersTakeTextAtPointers()
     {
-        string source = "b = buffer(8)\np = b.offset(2)\np.insert(\"ab;cd\")\nprint(p.token(\";\"))\nprint(p.offset(-1).base().length())\nb.clear()\nb.insert(\"x\")\nprint(b.offset(0).token(\" \"))";
-        Assert.Equal(new List<string> { "ab", "8", "x" }, Sandbox.printed(source));
+        string source = "b = buffer(10)\np = b.offset(2)\np.insert(\"ab::cd::\")\nprint(p.token(\"::\"))\nprint(p.token(\"::\"))\nprint(p.offset(-1).base().length())\nb.clear()\nb.insert(\"x\")\nprint(b.offset(0).token(\" \"))";
+        Assert.Equal(new List<string> { "ab", "cd", "10", "x" }, Sandbox.printed(source));
     }
 
     [Fact]
