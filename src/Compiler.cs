@@ -272,11 +272,11 @@ public class Compiler {
 
     // Debug
     public static CompilerException addLineInformation(CompilerException e) {
-        int lineNri = m_lineNum;
+        int lineNum = m_lineNum;
         m_lineNum = -1;
         // A nested call has already added the line, and the calls around it leave it as it is.
-        if (lineNri != -1) {
-            e.m_msg = string.Concat(new object[] { "Line: ", lineNri, "\nSource: ", m_sourceLine, "\n", e.m_msg });
+        if (lineNum != -1) {
+            e.m_msg = "Line: " + lineNum + "\nSource: " + m_sourceLine + "\n" + e.m_msg;
         }
         throw e;
     }
