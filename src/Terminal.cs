@@ -152,9 +152,7 @@ public class Terminal : MonoBehaviour
     {
         string echo = string.Join("\n", lines.ToArray());
         int cursorRow = line;
-        float clientHeight;
-		Vector2 bounds = m_outMesh.GetPreferredValues(echo);
-        clientHeight = bounds.y;
+        float clientHeight = m_outMesh.GetPreferredValues(echo).y;
 		// Assumes every line has the same height; an empty list would divide by zero here, giving
 		// infinity rather than an exception.
 		float approxHeight = clientHeight/lines.Count;
@@ -202,8 +200,7 @@ public class Terminal : MonoBehaviour
             // comment's color span.
             if( cursor && i == m_cursorRow )
             {
-				string tmp = lines[i];
-				tmp = string.Empty;
+				string tmp = string.Empty;
 				if(m_cursorCol > 0)
 				{
 					tmp += lines[i].Substring(0, m_cursorCol);
@@ -636,8 +633,7 @@ public class Terminal : MonoBehaviour
 		{
 			tmp += tmpRendered.Substring(m_fileNameCol+1, tmpRendered.Length-m_fileNameCol-1);
 		}
-		tmpRendered = tmp;
-        m_inMesh.text = RenderingUtils.monospace(tmpRendered);
+        m_inMesh.text = RenderingUtils.monospace(tmp);
     }
 
     /// <summary>
