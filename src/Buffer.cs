@@ -61,7 +61,7 @@ public class Buffer : CompilerUtils.Lengthable
 
     public override string ToString()
     {
-        return "< Buffer length: " + m_buffer.Length + " data: \"" + (new string(m_buffer, 0, m_buffer.Length) + "\" >");
+        return "< Buffer length: " + m_buffer.Length + " data: \"" + new string(m_buffer) + "\" >";
     }
 
     public void clear()
@@ -102,7 +102,7 @@ public class Buffer : CompilerUtils.Lengthable
         }
         public override string ToString()
         {
-            return "< BufferPtr offset: " + m_offset + " buffer: " + (m_buffer.ToString() + " >");
+            return "< BufferPtr offset: " + m_offset + " buffer: " + m_buffer.ToString() + " >";
         }
 
         public string getStringUntilToken(string tok)

@@ -28,13 +28,13 @@ public class ReturnStatement : Statement
     protected override object execInternal(Machine m)
     {
         // Values are kept in argument order. With no arguments the list is empty.
-        List<object> strings = new List<object>();
+        List<object> values = new List<object>();
         foreach (NonFlowStatement param in m_parameters)
         {
-            strings.Add(param.exec(m));
+            values.Add(param.exec(m));
         }
 
         // A flow change carrying the values lets the caller unwind to the function's caller.
-        return new CompilerUtils.FlowChange(strings);
+        return new CompilerUtils.FlowChange(values);
     }
 }
